@@ -22,7 +22,7 @@ namespace CLIDelegate
         unsafe internal bool bItemHidden;
         unsafe internal bool bHasArguments;
         unsafe internal string sIconPath;
-        internal readonly AtlComHandle pIUnKown;
+        internal readonly AtlComHandle pIUnKown = new AtlComHandle();
         unsafe internal string sAppId;
         unsafe internal string sParentPath;
 
