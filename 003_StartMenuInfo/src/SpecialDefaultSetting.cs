@@ -24,11 +24,11 @@ namespace StartMenuInfo
             }
             defaultSetting.Add("USERNAME");
             defaultSetting.Add("DOCLIB");
-            defaultSetting.Add("PICTRUE");
+            defaultSetting.Add("PICTURE");
             defaultSetting.Add("MUSICL");
             defaultSetting.Add("GAMES");
             defaultSetting.Add("COMPUTER");
-            defaultSetting.Add("CONTROLPANNEL");
+            defaultSetting.Add("CONTROLPANEL");
             defaultSetting.Add("PRINTING");
             defaultSetting.Add("DEFAULTITEM");
             defaultSetting.Add("HELP");

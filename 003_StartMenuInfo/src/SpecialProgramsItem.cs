@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Diagnostics;
 using System.Windows;
-using Shell32;
 namespace StartMenuInfo
 {
     //操作类型

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using Microsoft.Win32;
-using ns;
 using System.Windows;
 using System.Windows.Threading;
-using Shell32;
-using ShellLink;
 using IWshRuntimeLibrary;
 
 namespace StartMenuInfo

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using Start8CtrlApi;
+using Xunit;
+
+namespace StartWin8.Tests
+{
+    /// <summary>
+    /// An uninstall entry in the current user's registry, for a program that exists on disk.
+    /// </summary>
+    public sealed class InstalledApp : IDisposable
+    {
+        private const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\";
+        private readonly string _entry = Guid.NewGuid().ToString("N");
+        public readonly string DisplayName = "Test App " + Guid.NewGuid().ToString("N");
+        public readonly string Executable = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".exe");
+
+        public InstalledApp()
+        {
+            File.WriteAllText(Executable, "");
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(UninstallKey + _entry))
+            {
+                key.SetValue("DisplayName", DisplayName);
+                key.SetValue("DisplayIcon", "\"" + Executable + "\",0");
+            }
+        }
+
+        public void Dispose()
+        {
+            Registry.CurrentUser.DeleteSubKeyTree(UninstallKey + _entry, false);
+            File.Delete(Executable);
+        }
+    }
+
+    public class FuncClassTests
+    {
+        [Fact]
+        public void AnInstalledProgramGivesItsExecutableWithoutTheIconIndex()
+        {
+            using (InstalledApp app = new InstalledApp())
+            {
+                Assert.Equal(app.Executable, FuncClass.CheckIfInstalledDefinedCalteZa(app.DisplayName));
+                Assert.Equal("", FuncClass.CheckIfInstalledDefinedCalteZa(app.DisplayName + " missing"));
+            }
+        }
+    }
+}
