@@ -11,7 +11,6 @@ using System.Windows.Interop;
 using Microsoft.Win32;
 using ZwTranslator;
 using System.Windows.Threading;
-using StartMenu;
 using System.Collections.ObjectModel;
 using StartMenuInfo;
 using StartMenuInfo.StartPageShell;

@@ -11,7 +11,6 @@ using System.Windows.Interop;
 using Microsoft.Win32;
 using ZwTranslator;
 using System.Windows.Threading;
-using StartMenu;
 using System.Collections.ObjectModel;
 using StartMenuInfo;
 using StartMenuInfo.StartPageShell;
@@ -105,7 +104,7 @@ namespace ExternalControl
                 {
                     // Items with the standard menu type get the shell menu, which leaves out the
                     // delete command; all others get a WPF menu with a single Open entry.
-                    if (tag.PopMenuType == MenuType.QMenuTypeStandard) //弹出windows标准菜单
+                    if (tag.PopMenuType == MenuType.NORMAL_MENU_TYPE) //弹出windows标准菜单
                     {
                         tag.PopMenuExUnDelete(this.MainHwnd);
                         return;
