@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Markup;
 
-using Configures;
 using ConfigureWraper;
 using StartMenuInfo;
 

@@ -428,12 +428,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_REGISTRY) > 0;
+                return (_searchFilter & ResultTypes.ControlPanel) > 0;
             }
             set
             {
                 if (value == this.FilterControlPanel) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_REGISTRY;
+                this.SearchFilter ^= ResultTypes.ControlPanel;
                 this.NotifyPropertyChanged("FilterControlPanel");
             }
         }
@@ -443,12 +443,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_ICON_ONLY) > 0;
+                return (_searchFilter & ResultTypes.Document) > 0;
             }
             set
             {
                 if (value == this.FilterMyDocuments) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_ICON_ONLY;
+                this.SearchFilter ^= ResultTypes.Document;
                 this.NotifyPropertyChanged("FilterMyDocuments");
             }
         }
@@ -456,12 +456,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_HTML) > 0;
+                return (_searchFilter & ResultTypes.Music) > 0;
             }
             set
             {
                 if (value == this.FilterMyMusic) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_HTML;
+                this.SearchFilter ^= ResultTypes.Music;
                 this.NotifyPropertyChanged("FilterMyMusic");
             }
         }
@@ -469,12 +469,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_ZASM) > 0;
+                return (_searchFilter & ResultTypes.Picture) > 0;
             }
             set
             {
                 if (value == this.FilterMyPictures) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_ZASM;
+                this.SearchFilter ^= ResultTypes.Picture;
                 this.NotifyPropertyChanged("FilterMyPictures");
             }
         }
@@ -482,12 +482,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_PROGRAM) > 0;
+                return (_searchFilter & ResultTypes.Video) > 0;
             }
             set
             {
                 if (value == this.FilterMyVideos) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_PROGRAM;
+                this.SearchFilter ^= ResultTypes.Video;
                 this.NotifyPropertyChanged("FilterMyVideos");
             }
         }
@@ -495,12 +495,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_COMPOSITE_SHELL) > 0;
+                return (_searchFilter & ResultTypes.Program) > 0;
             }
             set
             {
                 if (value == this.FilterPrograms) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_COMPOSITE_SHELL;
+                this.SearchFilter ^= ResultTypes.Program;
                 this.NotifyPropertyChanged("FilterPrograms");
             }
         }
@@ -508,12 +508,12 @@ namespace StartWin8
         {
             get
             {
-                return (_searchFilter & ResultTypes.RESULT_TYPE_LINK) > 0;
+                return (_searchFilter & ResultTypes.File) > 0;
             }
             set
             {
                 if (value == this.FilterNormal) return;
-                this.SearchFilter ^= ResultTypes.RESULT_TYPE_LINK;
+                this.SearchFilter ^= ResultTypes.File;
                 this.NotifyPropertyChanged("FilterNormal");
             }
         }

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization.Json;
 using System.Windows;
-using StartWin8.LanguageMetadata;
 
 namespace StartWin8
 {

@@ -13,7 +13,7 @@ namespace StartWin8
             this.InitializeComponent();
             // The shared configuration object is the binding source, so the box picks up the same
             // theme values as the other windows.
-            this.DataContext = ConfigureWraper.Configure;
+            this.DataContext = ConfigureWraper.Configure.Instance;
         }
 
         private void onCloseClicked(object sender, RoutedEventArgs e)
@@ -24,7 +24,7 @@ namespace StartWin8
         public void showWindowActivated()
         {
             // Colors are refreshed before showing so the box reflects the current system colors.
-            ConfigureWraper.Configure.resetSyscolors();
+            ConfigureWraper.Configure.Instance.resetSyscolors();
             this.Show();
             this.Activate();
         }

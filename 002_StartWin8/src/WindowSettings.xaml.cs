@@ -20,7 +20,7 @@ namespace StartWin8
             // the constructor returns rather than during InitializeComponent.
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
-                this.DataContext = ConfigureWraper.Configure;
+                this.DataContext = ConfigureWraper.Configure.Instance;
                 this._listviewTabSwitcher.ItemsSource = SetsPageItemList.getList();
             }));
         }

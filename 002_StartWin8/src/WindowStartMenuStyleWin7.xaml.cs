@@ -1,6 +1,5 @@
-using Configures;
 using ConfigureWraper;
-using ConfSearch;
+using static StartWin8.ConfSearch;
 using ExternalControl;
 
 using System;
@@ -24,7 +23,6 @@ using System.Resources;
 using Internationalization.Translator;
 using System.Windows.Data;
 using System.Timers;
-using StartWin8.Common;
 using StartMenuInfo;
 using StartWin8UserCtrl;
 
@@ -59,7 +57,7 @@ namespace StartWin8
             {
                 Trace.WriteLine(String.Format("Jumplist: {0}", s), "OneStart");
                 _jumpList.StrPathLnk = s;
-                Configure.IsShowJumpList = _jumpList.IsJumpListOpen;
+                Configure.Instance.IsShowJumpList = _jumpList.IsJumpListOpen;
             };
 
         } 
@@ -90,7 +88,7 @@ namespace StartWin8
         {
             // Subscribed before the base call so search text changes are handled once the window
             // handle exists.
-            Configure.SearchTextChanged += onSearchTextChanged;
+            Configure.Instance.SearchTextChanged += onSearchTextChanged;
             base.OnSourceInitialized(e);
             // Passing -1 to Get fills the all-programs tree whenever the window handle is created.
             _treeViewAllPrograms.ItemsSource = StartMenuInfo.AllProgramsMode.Get(-1);
@@ -102,7 +100,7 @@ namespace StartWin8
         /// </summary>
         protected override void OnDeactivated(EventArgs e)
         {
-            if (Injector.HookExplorer.isMouseOnWinButton())
+            if (HookInstance.HookExplorer.isMouseOnWinButton())
             {
                 this.Activate();
                 return;
@@ -134,10 +132,10 @@ namespace StartWin8
         public void restoreHide()
         {
             //跳转页重置
-            Configure.SearchText = "";
+            Configure.Instance.SearchText = "";
             _pagesSwitcher.IsChecked = false;
             _jumpList.StrPathLnk = "";
-            Configure.IsShowJumpList = false;
+            Configure.Instance.IsShowJumpList = false;
 
             //最小化显示
             this.WindowState = WindowState.Minimized;
@@ -165,7 +163,7 @@ namespace StartWin8
         private void initContent()
         {
             Configure.Instance.resetSyscolors();
-            Configure.UserPicture = ProgramsItem.GetUserIcon();
+            Configure.Instance.UserPicture = ProgramsItem.GetUserIcon();
             int defheight, minHeight, autoHeight, realShowHeight;
             Rect appdesktop = SystemParameters.WorkArea;
             defheight = (int)(appdesktop.Height - 120);
@@ -581,7 +579,7 @@ namespace StartWin8
                 if (pu != null)
                 {
                     _jumpList.StrPathLnk = pu.strPath;
-                    Configure.IsShowJumpList = _jumpList.IsJumpListOpen;
+                    Configure.Instance.IsShowJumpList = _jumpList.IsJumpListOpen;
                 }
             }
         }
@@ -609,7 +607,7 @@ namespace StartWin8
         {
             // Showing all programs closes any open jump list.
             _jumpList.StrPathLnk = "";
-            Configure.IsShowJumpList = false;
+            Configure.Instance.IsShowJumpList = false;
         }
 
         private void onIgnoreListMouseWheel(object sender, MouseWheelEventArgs e)

@@ -1,5 +1,3 @@
-using StartWin8.LanguageMetadata;
-
 namespace StartWin8
 {
     class WindowsSerach

@@ -46,3 +46,19 @@ namespace StartWin8.Tests
         }
     }
 }
+
+namespace StartWin8.Tests
+{
+    public class AppItemTests
+    {
+        [Fact]
+        public void AnInstalledAppGetsARunnerAndOneWithoutAnEntryNone()
+        {
+            using (InstalledApp app = new InstalledApp())
+            {
+                Assert.NotNull(new AppItem(app.DisplayName, "", "", app.DisplayName, "A").Runner);
+                Assert.Null(new AppItem("Missing", "", "", app.DisplayName + " missing", "B").Runner);
+            }
+        }
+    }
+}
