@@ -1,7 +1,6 @@
 namespace ConfigureWraper
 {
     using System;
-    using System.ComponentModel;
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
@@ -10,22 +9,8 @@ namespace ConfigureWraper
     /// <summary>
     /// The state the windows bind to, one instance for the program.
     /// </summary>
-    public class Configure : INotifyPropertyChanged
+    public class Configure : NotifyPropertyChangedBase
     {
-        #region INotifyPropertyChanged
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        private void NotifyPropertyChanged(string propertyName)
-        {
-            if (this.PropertyChanged != null)
-            {
-                this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
-            }
-        }
-
-        #endregion
-
         private static Configure _instance;
 
         /// <summary>
