@@ -61,6 +61,17 @@ namespace StartWin8
             this.Visibility = System.Windows.Visibility.Hidden;
         }
 
+        /// <summary>
+        /// A user's close (Alt+F4) hides the window like its Close button; Application.Shutdown
+        /// ignores the cancel, so the program still ends.
+        /// </summary>
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            this.Visibility = System.Windows.Visibility.Hidden;
+            base.OnClosing(e);
+        }
+
         private void onOkClicked(object sender, RoutedEventArgs e)
         {
             this.Visibility = System.Windows.Visibility.Hidden;

@@ -110,6 +110,17 @@ namespace StartWin8
             restoreHide();
         }
 
+        /// <summary>
+        /// The menu is shown again and again, so a user's close (Alt+F4) hides it instead.
+        /// Application.Shutdown ignores the cancel, so the program still ends.
+        /// </summary>
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            e.Cancel = true;
+            restoreHide();
+            base.OnClosing(e);
+        }
+
         private void onLostFocus(object sender, RoutedEventArgs e)
         {
             Trace.WriteLine("onLostFocus", "OneStart");

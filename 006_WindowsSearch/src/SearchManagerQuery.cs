@@ -28,7 +28,7 @@ namespace WindowsSearch
     public partial class SearchManager
     {
         private const string ConnectionString = "Provider=Search.CollatorDSO;Extended Properties='Application=Windows';";
-        private const string Query = "SELECT System.ItemNameDisplay, System.ItemUrl, System.Kind, System.FileExtension FROM SystemIndex WHERE System.ItemNameDisplay LIKE ?";
+        private const string Query = "SELECT System.ItemNameDisplay, System.ItemUrl, System.Kind, System.FileExtension FROM SystemIndex WHERE SCOPE='file:'";
 
         /// <summary>
         /// Starts a search on a task, or, while one runs, holds the request (replacing any held
@@ -71,23 +71,26 @@ namespace WindowsSearch
         }
 
         /// <summary>
-        /// Reads the Windows Search index for items whose name contains text.
+        /// Reads the Windows Search index for items whose name contains text, ignoring case. The
+        /// index's provider takes no command parameters, so the names are matched here.
         /// </summary>
         private static void queryIndex(string text, ResultTypes filter, SearchCallback ca)
         {
             using (OleDbConnection connection = new OleDbConnection(ConnectionString))
             using (OleDbCommand command = new OleDbCommand(Query, connection))
             {
-                command.Parameters.Add(new OleDbParameter("name", "%" + text + "%"));
                 connection.Open();
                 using (OleDbDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
+                        string name = reader[0] as string;
+                        if (name == null || name.IndexOf(text, StringComparison.OrdinalIgnoreCase) < 0)
+                            continue;
                         ResultTypes type = kindOf(reader[2], reader[3] as string);
                         if ((type & filter) == 0)
                             continue;
-                        if (!ca(reader[0] as string, reader[1] as string, type))
+                        if (!ca(name, reader[1] as string, type))
                             break;
                     }
                 }
@@ -112,6 +115,7 @@ namespace WindowsSearch
                 case "movie":
                     return ResultTypes.Video;
                 case "program":
+                case "link":
                     return ResultTypes.Program;
                 default:
                     return ResultTypes.File;
