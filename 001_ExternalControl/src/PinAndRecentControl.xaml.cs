@@ -128,19 +128,20 @@ namespace ExternalControl
                 }
                 // The final false argument makes a missing value not an error.
                 MyRegistry.DeleteValue(subKey, this._Hot13Path, false);
+                subKey.Close();
                 
             }
             else if ((str == "pintostartmenu"))
             {
                 // Pinning copies the program's file into the user's StartMenu "User Pinned" folder
-                // under the same file name.
+                // under the same file name, overwriting a pinned file of that name.
                 StringBuilder programsPath = new StringBuilder();
                 string fileName = Path.GetFileName(this._path);
                 string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                 programsPath.Append(folderPath);
                 programsPath.Append(@"\Microsoft\Internet Explorer\Quick Launch\User Pinned\StartMenu\");
                 programsPath.Append(fileName);
-                File.Copy(this._path, programsPath.ToString());
+                File.Copy(this._path, programsPath.ToString(), true);
                 
             }
             this.RefreshUi();

@@ -25,15 +25,17 @@ namespace StartWin8
         }
 
         /// <summary>
-        /// Returns def when the key is absent or arg is null. TryGetValue sets val to null on a
-        /// miss, which the later assignment replaces with def.
+        /// Returns def when the key is absent or arg is null.
         /// </summary>
         public static string Cml(string arg, string def)
         {
             string val = def;
             try
             {
-                _cml.TryGetValue(arg.ToUpper(), out val);
+                if (!_cml.TryGetValue(arg.ToUpper(), out val))
+                {
+                    val = def;
+                }
             }
             catch (Exception e)
             {
@@ -136,11 +138,12 @@ namespace StartWin8
             {
                 // Both keys are created first so the later OpenSubKey calls do not return null on
                 // first run.
-                Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calteza\\Public\\OneStartUser");
-                Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calteza\\StartMenu");
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calteza\\Public\\OneStartUser").Close();
+                Microsoft.Win32.Registry.CurrentUser.CreateSubKey("SOFTWARE\\Calteza\\StartMenu").Close();
                 Microsoft.Win32.RegistryKey soft = Microsoft.Win32.Registry.CurrentUser.
                 OpenSubKey("SOFTWARE\\Calteza\\Public\\OneStartUser");
                 uid = (string)soft.GetValue("userid", "");
+                soft.Close();
                 // A missing or malformed id throws here and falls through to creating a new one.
                 Guid guid = Guid.Parse(uid);
                 return guid;
@@ -158,6 +161,7 @@ namespace StartWin8
                 Microsoft.Win32.RegistryKey soft = Microsoft.Win32.Registry.CurrentUser.
                     OpenSubKey("SOFTWARE\\Calteza\\Public\\OneStartUser", true);
                 soft.SetValue("userid", ret.ToString());
+                soft.Close();
             }
             catch (Exception e)
             {

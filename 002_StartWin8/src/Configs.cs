@@ -53,7 +53,7 @@ namespace StartWin8
                 if (value == _appId) return;
                 _appId = value;
                 TempFile = string.Format("{0}/{1}{2}.exe",
-                    Path.GetTempPath(), _appId, DateTime.Now.ToString("-yyyymmddHHmmss"));
+                    Path.GetTempPath(), _appId, DateTime.Now.ToString("-yyyyMMddHHmmss"));
 
             }
 
@@ -193,7 +193,7 @@ namespace StartWin8
             {
                 if (value == _step) return;
                 _step = value;
-                NotifyPropertyChanged("DISteps");
+                NotifyPropertyChanged("Step");
             }
         }
 
@@ -207,7 +207,7 @@ namespace StartWin8
             Step = DISteps.Downloading;
 
             WebClient web = new WebClient();
-            Uri url = new Uri(string.Format("http://www.appstore.example/api/onestart/apps.php?AppID={0}", _appId));
+            Uri url = new Uri(string.Format("https://www.appstore.example/api/onestart/apps.php?AppID={0}", _appId));
 
             web.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadCompleteCallback);
             web.DownloadProgressChanged += new DownloadProgressChangedEventHandler(DownloadProgressCallback);
@@ -221,6 +221,7 @@ namespace StartWin8
                 Step = DISteps.None;
                 web.DownloadFileCompleted -= new AsyncCompletedEventHandler(DownloadCompleteCallback);
                 web.DownloadProgressChanged -= new DownloadProgressChangedEventHandler(DownloadProgressCallback);
+                web.Dispose();
             }
             _lastUpdate = DateTime.Now;
             TotalBytes = 0;
@@ -229,6 +230,7 @@ namespace StartWin8
 
         void DownloadCompleteCallback(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             if (e.Cancelled || e.Error != null)
             {
                 Error();
@@ -245,10 +247,10 @@ namespace StartWin8
             Percent = e.ProgressPercentage;
             DateTime cur = DateTime.Now;
             TimeSpan distance = cur - _lastUpdate;
-            if (distance.Seconds < 1) return;
+            if (distance.TotalSeconds < 1) return;
 
             long sp = e.BytesReceived - ReceivedBytes;
-            Speed = sp / distance.Seconds;
+            Speed = (long)(sp / distance.TotalSeconds);
             ReceivedBytes = e.BytesReceived;
             _lastUpdate = cur;
             ReceivedBytes = e.BytesReceived;
@@ -265,13 +267,26 @@ namespace StartWin8
             }
             Step = DISteps.None;
             Step = DISteps.Installing;
-            Process pro = Process.Start(TempFile);
+            Process pro;
+            try
+            {
+                pro = Process.Start(TempFile);
+            }
+            catch (Exception)
+            {
+                // Declining the elevation prompt, or an installer that cannot start, returns the
+                // item to idle.
+                Error();
+                Step = DISteps.None;
+                return;
+            }
             pro.EnableRaisingEvents = true;
             pro.Exited += new EventHandler(InstallExitEventHandler);
         }
 
         void InstallExitEventHandler(object sender, EventArgs e)
         {
+            ((Process)sender).Dispose();
             Thread.Sleep(500);
             this.Dispatcher.Invoke(new Action(() =>
             {

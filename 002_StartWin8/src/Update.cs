@@ -93,11 +93,15 @@ namespace StartWin8 {
       // change notifications belong to the dispatcher thread, so all state changes are marshalled
       // there.
       this.Dispatcher.Invoke(new System.Action(() => {
-        // A null result covers both request failures and unreadable JSON, and an empty DetailUrl
-        // is treated the same way; all of these are reported as NetWork.
-        if (jsonInfo != null && jsonInfo.DetailUrl.Length > 0) {
-          System.Version newVersion = new Version(jsonInfo.VersionString);
-          if (newVersion > CurrentVersion) {
+        // A null result covers both request failures and unreadable JSON, and a missing or empty
+        // DetailUrl is treated the same way; all of these are reported as NetWork. A missing or
+        // malformed version string is reported as Parsing.
+        if (jsonInfo != null && !string.IsNullOrEmpty(jsonInfo.DetailUrl)) {
+          System.Version newVersion;
+          if (!Version.TryParse(jsonInfo.VersionString, out newVersion)) {
+            UpdateError = UpdateErrors.Parsing;
+            UpdateStep = CheckUpdateSteps.Checked;
+          } else if (newVersion > CurrentVersion) {
             LatestVersion = newVersion;
             try {
               DetailUrl = jsonInfo.DetailUrl;

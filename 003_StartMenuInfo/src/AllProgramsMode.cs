@@ -220,7 +220,7 @@ namespace StartMenuInfo
             }
             else
             {
-                RenameFileFormMode(e.OldFullPath, e.Name, e.FullPath, false);
+                RenameFileFormMode(e.OldFullPath, Path.GetFileNameWithoutExtension(e.Name), e.FullPath, false);
             }
         }
 

@@ -161,9 +161,8 @@ namespace StartMenuInfo
             if (obj == null)
             {
                 SpecialDefaultSetting sd = SpecialDefaultSetting.Instance();
-                if (sd.Contains(strName))
-                    return;
-                m_is_visible = false;
+                if (!sd.Contains(strName))
+                    m_is_visible = false;
             }
             else if (obj.ToString() == "0")
             {
@@ -411,6 +410,12 @@ namespace StartMenuInfo
             icon_map[extention] = tmpsource;
             return tmpsource;
         }
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        /// <summary>
+        /// The GDI bitmap is deleted once the BitmapSource has copied it.
+        /// </summary>
         private static BitmapSource CreateBitmapSourceByLocalSourece(System.Drawing.Bitmap bmp)
         {
             IntPtr hBitmap = bmp.GetHbitmap();
@@ -420,6 +425,7 @@ namespace StartMenuInfo
                 IntPtr.Zero,
                 Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBitmap);
             // Freezing makes the bitmap read-only, so the cached instance can be shared across
             // threads.
             bs.Freeze();
@@ -459,6 +465,7 @@ namespace StartMenuInfo
             System.Windows.Media.Imaging.BitmapSource source;
             Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(fileName.Replace('/', '\\'));
             source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(icon.Handle,System.Windows.Int32Rect.Empty,System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            icon.Dispose();
             source.Freeze();
             return source;
         }

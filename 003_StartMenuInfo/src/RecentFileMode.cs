@@ -54,6 +54,7 @@ namespace StartMenuInfo
                         listF.Add(sKeyValueName_Fold1);
                     }
                 }
+                key2.Close();
             }
 
             string strRecentPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Recent) + "\\";
@@ -96,6 +97,7 @@ namespace StartMenuInfo
                     }
                 }
             }
+            key1.Close();
 
             // Ordered by the shortcut's last access time, not by registry order.
             list = new ObservableCollection<RecentFileItem>(list.OrderByDescending(item => GetAccessTime(item.FilePath)));

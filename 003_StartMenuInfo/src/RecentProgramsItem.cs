@@ -46,9 +46,8 @@ namespace StartMenuInfo
                 lnkPath += "\\Microsoft\\Internet Explorer\\Quick Launch\\User Pinned\\StartMenu\\";
                 lnkPath += sItem;
 
-                // File.Copy does not overwrite, so an already pinned shortcut with the same file
-                // name makes it throw.
-                System.IO.File.Copy(strPath, lnkPath);
+                // An already pinned shortcut with the same file name is overwritten.
+                System.IO.File.Copy(strPath, lnkPath, true);
                 RecentProgramsMode.Get();
             }
 
@@ -105,6 +104,7 @@ namespace StartMenuInfo
                 return false;
 
             MyRegistry.DeleteValue(key1, sHot13Path, false);
+            key1.Close();
 
             return true;
 
@@ -137,10 +137,11 @@ namespace StartMenuInfo
 
         private void WriteBack2Reg()
         {
+            RegistryKey key1 = null;
             try
             {
                 RegistryKey regRootKey = Registry.CurrentUser;
-                RegistryKey key1 = MyRegistry.OpenSubKey(regRootKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist\{F4E57C4B-2036-45F0-A9AB-443BCFE33D9F}\Count", true);
+                key1 = MyRegistry.OpenSubKey(regRootKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist\{F4E57C4B-2036-45F0-A9AB-443BCFE33D9F}\Count", true);
                 if (key1 != null)
                 {
                     object obj = MyRegistry.GetValue(key1, sHot13Path);
@@ -181,6 +182,11 @@ namespace StartMenuInfo
             {
                 e.ToString();
 
+            }
+            finally
+            {
+                if (key1 != null)
+                    key1.Close();
             }
         }
     }

@@ -145,6 +145,7 @@ namespace StartMenuInfo
                     }
                 }
             }
+            rk.Close();
             // sTime holds the last-run time, so this puts the most recently used first.
             RecentList = new ObservableCollection<RecentProgramsItem>(RecentList.OrderByDescending(item => item.sTime));
 
@@ -257,6 +258,7 @@ namespace StartMenuInfo
                     }
                 }
             }
+            rk.Close();
             #endregion
 
             _mode_tmp = new ObservableCollection<RecentProgramsItem>(_mode_tmp.OrderByDescending(item => item.sTime));

@@ -59,11 +59,29 @@ namespace StartWin8UserCtrl
             rbtn_hover = FindResource("sd_rbtn_hover") as BitmapImage;
             rbtn_press = FindResource("sd_rbtn_press") as BitmapImage;
 
-            // Both subscriptions reload the label from resources, so it follows language switches
-            // and default-action changes.
+            Loaded += new RoutedEventHandler(ShutDownBtn_Loaded);
+            Unloaded += new RoutedEventHandler(ShutDownBtn_Unloaded);
+            setLbtnText();
+        }
+
+        /// <summary>
+        /// The static events are subscribed only while the button is loaded, so a removed button
+        /// can be collected. Both reload the label from resources, so it follows language switches
+        /// and default-action changes; a reload reads changes made while it was unloaded.
+        /// </summary>
+        private void ShutDownBtn_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Loaded can come again without Unloaded; removing first keeps one subscription each.
+            ShutDownBtn_Unloaded(sender, e);
             TranslatI18N._languageChanged += new I18N.LanguageChangedHandler(onLanuageChanged);
             BtnTextChangedEvent += new BtnTextChangedEventHandler(onBtnTextChanged);
             setLbtnText();
+        }
+
+        private void ShutDownBtn_Unloaded(object sender, RoutedEventArgs e)
+        {
+            TranslatI18N._languageChanged -= new I18N.LanguageChangedHandler(onLanuageChanged);
+            BtnTextChangedEvent -= new BtnTextChangedEventHandler(onBtnTextChanged);
         }
 
         public string LBtnText

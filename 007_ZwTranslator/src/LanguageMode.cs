@@ -95,12 +95,13 @@ namespace ZwTranslator
             try
             {
                 RegistryKey currentuser = Registry.CurrentUser;
-                RegistryKey rk = currentuser.CreateSubKey(@"Software\Calteza\StartMenu\Settings");
-                // The captions are read from the dictionary just loaded, so they follow the
-                // current language.
-                rk.SetValue("TDel", LanguageDir["UNPINTOSTARTMENU"]);
-                rk.SetValue("TAdd", LanguageDir["PINTOSTARTMENU"]);
-                rk.Close();
+                using (RegistryKey rk = currentuser.CreateSubKey(@"Software\Calteza\StartMenu\Settings"))
+                {
+                    // The captions are read from the dictionary just loaded, so they follow the
+                    // current language.
+                    rk.SetValue("TDel", LanguageDir["UNPINTOSTARTMENU"]);
+                    rk.SetValue("TAdd", LanguageDir["PINTOSTARTMENU"]);
+                }
             }
             catch (Exception e)
             {
@@ -149,6 +150,11 @@ namespace ZwTranslator
         private void ChangeLanguage(string strName)
         {
             string strPath = GetLanguagePath(strName);
+            // As at start, a language without a file on disk falls back to English.
+            if (strName != "en-us" && !File.Exists(strPath))
+            {
+                strPath = GetLanguagePath("en-us");
+            }
             bool is_here = false; ;
             try
             {
@@ -178,7 +184,7 @@ namespace ZwTranslator
             }
             catch (Exception ex)
             {
-                ex.ToString();
+                Console.WriteLine(ex.ToString());
             }
         }
     }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Microsoft.Win32;
 using Start8CtrlApi;
 using Xunit;
@@ -58,6 +60,34 @@ namespace StartWin8.Tests
             {
                 Assert.NotNull(new AppItem(app.DisplayName, "", "", app.DisplayName, "A").Runner);
                 Assert.Null(new AppItem("Missing", "", "", app.DisplayName + " missing", "B").Runner);
+            }
+        }
+
+        [Fact]
+        public void ClickingAMissingAppAnnouncesTheDownloadStep()
+        {
+            string appId = Guid.NewGuid().ToString("N");
+            AppItem item = new AppItem("Missing", "", "", "Test App " + appId, appId);
+            List<string> changed = new List<string>();
+            ManualResetEventSlim failed = new ManualResetEventSlim(false);
+            item.Loader.PropertyChanged += (sender, e) => { lock (changed) changed.Add(e.PropertyName); };
+            item.Loader._errorOccured += failed.Set;
+            try
+            {
+                item.Excute();
+
+                Assert.True(failed.Wait(10000));
+                lock (changed)
+                {
+                    Assert.Contains("Step", changed);
+                }
+            }
+            finally
+            {
+                foreach (string file in Directory.GetFiles(Path.GetTempPath(), appId + "*.exe"))
+                {
+                    File.Delete(file);
+                }
             }
         }
     }
