@@ -40,7 +40,7 @@ namespace ExternalControl
         /// Registry value name of the recent item whose menu was opened last; RecentMenuCallback
         /// deletes the value with this name.
         /// </summary>
-        private string _Hot13Path { get; set; }
+        private string _Rot13Path { get; set; }
         public PinAndRecentControl()
         {
             InitializeComponent();
@@ -117,7 +117,7 @@ namespace ExternalControl
         private void RecentMenuCallback(string str)
         {
             // A recent program is removed by deleting its value from the UserAssist Count key
-            // under the item's sHot13Path name; if the key is missing, the method returns before
+            // under the item's sRot13Path name; if the key is missing, the method returns before
             // refreshing.
             if ((str == "deletefromlist"))
             {
@@ -127,7 +127,7 @@ namespace ExternalControl
                     return;
                 }
                 // The final false argument makes a missing value not an error.
-                MyRegistry.DeleteValue(subKey, this._Hot13Path, false);
+                MyRegistry.DeleteValue(subKey, this._Rot13Path, false);
                 subKey.Close();
                 
             }
@@ -165,12 +165,12 @@ namespace ExternalControl
 
                             var helper = new WindowInteropHelper(window);
                             IntPtr parentHwnd = helper.Handle;
-                            string deletepath = ZwTranslator.LanguageMode.LanguageDir["JMPDELETEFROMLIST"].ToString();
+                            string deletefromlist = ZwTranslator.LanguageMode.LanguageDir["JMPDELETEFROMLIST"].ToString();
                             _path = tag.strPath;
-                            string pintostartmenupath = ZwTranslator.LanguageMode.LanguageDir["UNPINTOSTARTMENU"].ToString();
+                            string unpintostartmenu = ZwTranslator.LanguageMode.LanguageDir["UNPINTOSTARTMENU"].ToString();
                             // An empty string is passed in the pin slot, so this menu offers only
                             // delete and unpin.
-                            int menuhit = CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletepath, "", pintostartmenupath, (int)parentHwnd,PinMenuCallback);
+                            int menuhit = CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletefromlist, "", unpintostartmenu, (int)parentHwnd,PinMenuCallback);
                         }
                     }
                 }
@@ -293,13 +293,13 @@ namespace ExternalControl
                     {
                         var helper = new WindowInteropHelper(window);
                         IntPtr parentHwnd = helper.Handle;
-                        _Hot13Path = tag.sHot13Path;
+                        _Rot13Path = tag.sRot13Path;
                         _path = tag.strPath;
-                        string deleteFromLis = ZwTranslator.LanguageMode.LanguageDir["JMPDELETEFROMLIST"].ToString();
-                        string piontostart = ZwTranslator.LanguageMode.LanguageDir["PINTOSTARTMENU"].ToString();
+                        string deletefromlist = ZwTranslator.LanguageMode.LanguageDir["JMPDELETEFROMLIST"].ToString();
+                        string pintostartmenu = ZwTranslator.LanguageMode.LanguageDir["PINTOSTARTMENU"].ToString();
                         // An empty string is passed in the unpin slot, so a recent item offers
                         // delete and pin.
-                        int menuhit = CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deleteFromLis, piontostart, "", (int)parentHwnd,RecentMenuCallback);
+                        int menuhit = CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletefromlist, pintostartmenu, "", (int)parentHwnd,RecentMenuCallback);
 
                     }
                 }

@@ -176,12 +176,12 @@ namespace ExternalControl
                         foreach (RecentFileItem mi in menuitems)
                         {
                             // Menu icons are 16 by 16 pixels.
-                            int extInt = 16;  //这个字段代表菜单大小 和快捷启动菜单里的图片等比缩放
+                            int iconSize = 16;  //这个字段代表菜单大小 和快捷启动菜单里的图片等比缩放
                             MyMenuItem _MenuItem = new MyMenuItem();
                             _MenuItem.Header = mi.FileName;
                             Image _MenuImg = new Image();
-                            _MenuImg.Width = extInt;
-                            _MenuImg.Height = extInt;
+                            _MenuImg.Width = iconSize;
+                            _MenuImg.Height = iconSize;
                             _MenuImg.Source = mi.IconSource;
                             _MenuItem.Icon = _MenuImg;
                             _MenuItem.strPath = mi.FilePath;

@@ -35,7 +35,7 @@ namespace StartMenuInfo
             Children = new ObservableCollection<AllProgramsItem>();
         }
 
-        public void CallbackFun_2(string str, bool bDir)
+        public void AddChildEntry(string str, bool bDir)
         {     
             AllProgramsItem temp = new AllProgramsItem()
             {
@@ -88,7 +88,7 @@ namespace StartMenuInfo
             return false;
         }
 
-        private static string _GetStringFromHot13(string strBuff)
+        private static string _GetStringFromRot13(string strBuff)
         {
             //这个方法里面的字符被加密成· A->Z 往后移13位，a->z
             //往后移13位，比如H，就是A->N B->O C->P
@@ -130,7 +130,7 @@ namespace StartMenuInfo
                 return;
             // The value name is the ROT13 form of the path, e.g. "C:\" becomes "P:\"; characters
             // other than ASCII letters are kept as they are.
-            string strTemp = _GetStringFromHot13(strPath);
+            string strTemp = _GetStringFromRot13(strPath);
             string strFlod = @"Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist\{F4E57C4B-2036-45F0-A9AB-443BCFE33D9F}\Count";
             RegistryKey ct = MyRegistry.OpenSubKey(Registry.CurrentUser,strFlod, true);
 
@@ -184,7 +184,7 @@ namespace StartMenuInfo
             ct.Close();
         }
 
-        public void CallbackFun_3(string strFlag)
+        public void OnMenuVerb(string strFlag)
         {
             // Only the "open" and "Play" menu commands on a file record usage; folders are never
             // recorded.
@@ -202,7 +202,7 @@ namespace StartMenuInfo
         {
             if (strPath != null)
             {
-                CLIDelegate.MenuShell.PopMenuExCallBack(strPath,handle, CallbackFun_3);
+                CLIDelegate.MenuShell.PopMenuExCallBack(strPath,handle, OnMenuVerb);
             }
         }
 
@@ -239,15 +239,15 @@ namespace StartMenuInfo
             }
             Children.Clear();
 
-            DirectoryInfo PID = new DirectoryInfo(this.strPath);
+            DirectoryInfo dir = new DirectoryInfo(this.strPath);
  
             if (!Directory.Exists(strPath))
                 return;
 
             // Files are listed before subfolders.
-            foreach (FileInfo NextPaht in PID.GetFiles())
+            foreach (FileInfo next in dir.GetFiles())
             {
-                string strTemp = NextPaht.Attributes.ToString();
+                string strTemp = next.Attributes.ToString();
                 // Attributes print as e.g. "Hidden, System"; if removing "Hidden" shortens the
                 // text, the entry has that flag and is skipped.
                 string strTemp1 = strTemp.Replace("Hidden", "");
@@ -255,27 +255,27 @@ namespace StartMenuInfo
                     continue;
                 AllProgramsItem temp = new AllProgramsItem()
                 {
-                    strPath = NextPaht.FullName,
-                    strIcon = GetIcon(NextPaht.FullName,false),
+                    strPath = next.FullName,
+                    strIcon = GetIcon(next.FullName,false),
                     bDir = false,
-                    strName = Path.GetFileNameWithoutExtension(NextPaht.Name),
+                    strName = Path.GetFileNameWithoutExtension(next.Name),
                 };
                 Children.Add(temp);
             }
 
-            foreach (DirectoryInfo NextPaht in PID.GetDirectories())
+            foreach (DirectoryInfo next in dir.GetDirectories())
             {
-                string strTemp = NextPaht.Attributes.ToString();
+                string strTemp = next.Attributes.ToString();
                 string strTemp1 = strTemp.Replace("Hidden", "");
                 if (strTemp.Length != strTemp1.Length)
                     continue;
 
                 AllProgramsItem temp = new AllProgramsItem()
                 {
-                    strPath = NextPaht.FullName,
-                    strIcon = GetIcon(NextPaht.FullName,true),
+                    strPath = next.FullName,
+                    strIcon = GetIcon(next.FullName,true),
                     bDir = true,
-                    strName = NextPaht.Name,
+                    strName = next.Name,
                 };
                 Children.Add(temp);
             }
@@ -296,7 +296,7 @@ namespace StartMenuInfo
 
         public void ComNextDir()
         {
-            // Same toggle as NextDir, but entries arrive through CallbackFun_2, one call per item.
+            // Same toggle as NextDir, but entries arrive through AddChildEntry, one call per item.
             if (Children.Count > 0)
             {
                 Children.Clear();
@@ -304,8 +304,8 @@ namespace StartMenuInfo
             }
             Children.Clear();
 
-            CLIDelegate.MenuShell mFindFoda = new CLIDelegate.MenuShell();
-            mFindFoda.EnumFloder(strPath, CallbackFun_2);
+            CLIDelegate.MenuShell shell = new CLIDelegate.MenuShell();
+            shell.EnumFloder(strPath, AddChildEntry);
         }
     }
 }

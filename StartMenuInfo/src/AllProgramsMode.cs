@@ -260,7 +260,7 @@ namespace StartMenuInfo
         /// Appends without the sorted insert and changes _mode directly, so it must run on the
         /// thread that owns the collection.
         /// </summary>
-        public static void CallbackFun_1(string str, bool bDir)
+        public static void AddFolderEntry(string str, bool bDir)
         {
             AllProgramsItem aItem = new AllProgramsItem()
             {
@@ -385,13 +385,13 @@ namespace StartMenuInfo
         }
 
         /// <summary>
-        /// Each entry that EnumFloder reports for strPath is passed to CallbackFun_1 and appended
+        /// Each entry that EnumFloder reports for strPath is passed to AddFolderEntry and appended
         /// unsorted.
         /// </summary>
         public static void ComGetDirInfo(string strPath)
         {
             MenuShell shell = new MenuShell();
-            shell.EnumFloder(strPath, CallbackFun_1);
+            shell.EnumFloder(strPath, AddFolderEntry);
         }
     }
 }

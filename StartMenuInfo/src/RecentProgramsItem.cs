@@ -9,13 +9,13 @@ namespace StartMenuInfo
 {
     /// <summary>
     /// An entry in the recently started programs list, tied to the UserAssist value named
-    /// sHot13Path.
+    /// sRot13Path.
     /// </summary>
     public class RecentProgramsItem : ProgramsItem
     {
         public DateTime sTime { get; set; }
         //windows中的编码名称
-        public string sHot13Path { get; set; }
+        public string sRot13Path { get; set; }
 
         /// <summary>
         /// strPath must point at a shortcut. Returns that shortcut's stored target.
@@ -103,7 +103,7 @@ namespace StartMenuInfo
             if (key1 == null)
                 return false;
 
-            MyRegistry.DeleteValue(key1, sHot13Path, false);
+            MyRegistry.DeleteValue(key1, sRot13Path, false);
             key1.Close();
 
             return true;
@@ -144,7 +144,7 @@ namespace StartMenuInfo
                 key1 = MyRegistry.OpenSubKey(regRootKey, @"Software\Microsoft\Windows\CurrentVersion\Explorer\UserAssist\{F4E57C4B-2036-45F0-A9AB-443BCFE33D9F}\Count", true);
                 if (key1 != null)
                 {
-                    object obj = MyRegistry.GetValue(key1, sHot13Path);
+                    object obj = MyRegistry.GetValue(key1, sRot13Path);
                     if (obj != null)
                     {
                         byte[] reg_obj = obj as byte[];
@@ -167,12 +167,12 @@ namespace StartMenuInfo
                             System.Buffer.BlockCopy(r, 0, reg_obj, 12, 4);
 
                             DateTime t_now = DateTime.Now;
-                            long cheez = t_now.ToFileTime();
-                            byte[] f = System.BitConverter.GetBytes(cheez);
+                            long fileTime = t_now.ToFileTime();
+                            byte[] f = System.BitConverter.GetBytes(fileTime);
                             // The current time, as an 8-byte UTC file time, goes to offsets 60 to
                             // 67.
                             System.Buffer.BlockCopy(f, 0, reg_obj, 60, 8);
-                            MyRegistry.SetValue(key1, sHot13Path, reg_obj, RegistryValueKind.Binary);
+                            MyRegistry.SetValue(key1, sRot13Path, reg_obj, RegistryValueKind.Binary);
 
                         }
                     }

@@ -112,18 +112,18 @@ namespace StartMenuInfo
                     object objResult = rk.GetValue(name);
                     if (objResult == null) continue;
                     Byte[] RecentValue = objResult as byte[];
-                    // Only 72-byte values are used. ToHexString reads bytes 60 to 67, so it needs
+                    // Only 72-byte values are used. ToLastRunTime reads bytes 60 to 67, so it needs
                     // at least 68 bytes.
                     if (RecentValue.Length == 72)
                     {
-                        String filename = GetStringFromHot13(name);
+                        String filename = GetStringFromRot13(name);
                         // Entries whose decoded path no longer exists on disk are skipped.
                         if (File.Exists(filename))
                         {
                             RecentProgramsItem item = new RecentProgramsItem
                             {
-                                sHot13Path = name,
-                                sTime = ToHexString(RecentValue),
+                                sRot13Path = name,
+                                sTime = ToLastRunTime(RecentValue),
                                 strPath = filename,
                                 strName = Path.GetFileNameWithoutExtension(filename),
                                 strIcon = ProgramsItem.GetIcon(filename, false),
@@ -230,13 +230,13 @@ namespace StartMenuInfo
                     Byte[] RecentValue = objResult as byte[];
                     if (RecentValue.Length == 72)
                     {
-                        String filename = GetStringFromHot13(name);
+                        String filename = GetStringFromRot13(name);
                         if (File.Exists(filename))
                         {
                             RecentProgramsItem item = new RecentProgramsItem
                             {
-                                sHot13Path = name,
-                                sTime = ToHexString(RecentValue),
+                                sRot13Path = name,
+                                sTime = ToLastRunTime(RecentValue),
                                 strPath = filename,
                                 strName = Path.GetFileNameWithoutExtension(filename),
                                 strIcon = ProgramsItem.GetIcon(filename, false),
@@ -263,7 +263,7 @@ namespace StartMenuInfo
 
             _mode_tmp = new ObservableCollection<RecentProgramsItem>(_mode_tmp.OrderByDescending(item => item.sTime));
 
-            ObservableCollection<ProgramsItem> rectList = PinnedProgramMode.GetComparer();
+            ObservableCollection<ProgramsItem> pinnedList = PinnedProgramMode.GetComparer();
 
             // 过滤掉之前已经位于常用软件列表中的项
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
@@ -279,7 +279,7 @@ namespace StartMenuInfo
                         {
                             bool bDupName = false;
 
-                            foreach (ProgramsItem pinned in rectList)
+                            foreach (ProgramsItem pinned in pinnedList)
                             {
                                 if (pinned.strName == recent.strName)
                                 {
@@ -298,7 +298,7 @@ namespace StartMenuInfo
 
                             bool bDup = false;
 
-                            foreach (ProgramsItem pinned in rectList)
+                            foreach (ProgramsItem pinned in pinnedList)
                             {
                                 if (pinned.strName == recent.strName && pinned.strPath == recent.strPath)
                                 {
@@ -329,7 +329,7 @@ namespace StartMenuInfo
         /// known-folder id is then replaced by that folder's path, so "{id}\app\x.exe" becomes
         /// "&lt;folder&gt;\app\x.exe".
         /// </summary>
-        private static String GetStringFromHot13(string strBuff)
+        private static String GetStringFromRot13(string strBuff)
         {
             char[] buff = strBuff.ToCharArray();
 
@@ -370,14 +370,14 @@ namespace StartMenuInfo
                 String strGUID = strReBuff.Substring(0, strReBuff.IndexOf("}") + 1);   //得到{}包含的区域
 
                 // Get guid
-                Guid familyId;
-                int result = CLSIDFromString(strGUID, out familyId);
+                Guid folderId;
+                int result = CLSIDFromString(strGUID, out folderId);
 
                 // Get true path
                 const UInt32 KnownFolder_Flag = 0x8000;
 
                 string path;
-                result = SHGetKnownFolderPath(familyId, KnownFolder_Flag, new IntPtr(0), out path);
+                result = SHGetKnownFolderPath(folderId, KnownFolder_Flag, new IntPtr(0), out path);
 
                 strReBuff = strReBuff.Replace(strGUID, path);
             }
@@ -392,7 +392,7 @@ namespace StartMenuInfo
         /// 60..67 = 01 02 03 04 05 06 07 08 give 0x0807060504030201. That number is read as a
         /// FILETIME and converted to local time.
         /// </summary>
-        private static DateTime ToHexString(byte[] bytes)
+        private static DateTime ToLastRunTime(byte[] bytes)
         {
             string hexString = string.Empty;
             if (bytes != null)

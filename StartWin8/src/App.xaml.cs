@@ -109,15 +109,15 @@ namespace StartWin8
 
             bool is32BitOS = false;
             is32BitOS = !Environment.Is64BitOperatingSystem;
-            string browserBitness = "Win64";
+            string osBitness = "Win64";
 
-            System.Diagnostics.Trace.WriteLine(String.Format("Running: {0}", browserBitness), "OneStart");
+            System.Diagnostics.Trace.WriteLine(String.Format("Running: {0}", osBitness), "OneStart");
             // On a 32-bit OS the process launches the x86 build with -WOW and then exits. If -WOW
             // is already present, it exits without relaunching, which prevents an endless relaunch
             // loop.
             if (is32BitOS)
             {
-                System.Diagnostics.Trace.WriteLine(String.Format("OneStart: {0}", browserBitness));
+                System.Diagnostics.Trace.WriteLine(String.Format("OneStart: {0}", osBitness));
                 if (!CmlContains("-WOW"))
                 {
                     System.Diagnostics.Trace.WriteLine(String.Format("OneStart: Try OneStart"));

@@ -348,21 +348,21 @@ namespace StartWin8
         private void onDefaultSetttings()
         {
 
-            bool lvRegistry = this.FilterControlPanel;
-            bool lvLink = this.FilterNormal;
+            bool lvControlPanel = this.FilterControlPanel;
+            bool lvNormal = this.FilterNormal;
             bool lvDocuments = this.FilterMyDocuments;
-            bool lvMusci = this.FilterMyMusic;
+            bool lvMusic = this.FilterMyMusic;
             bool lvPictures = this.FilterMyPictures;
             bool lvVideos = this.FilterMyVideos;
             bool lvPrograms = this.FilterPrograms;
 
             this.SearchFilter = ResultTypes.RESULT_ALL;
 
-            if (lvRegistry != this.FilterControlPanel)
+            if (lvControlPanel != this.FilterControlPanel)
             {
                 this.NotifyPropertyChanged("FilterControlPanel");
             }
-            if (lvLink != this.FilterNormal)
+            if (lvNormal != this.FilterNormal)
             {
                 this.NotifyPropertyChanged("FilterNormal");
             }
@@ -370,7 +370,7 @@ namespace StartWin8
             {
                 this.NotifyPropertyChanged("FilterMyDocuments");
             }
-            if (lvMusci != this.FilterMyMusic)
+            if (lvMusic != this.FilterMyMusic)
             {
                 this.NotifyPropertyChanged("FilterMyMusic");
             }

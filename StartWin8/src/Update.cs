@@ -131,8 +131,8 @@ namespace StartWin8 {
       // A missing or non-DateTime setting falls back to the default DateTime.
       System.DateTime _LastDateTimeCheckUpdate = new DateTime();
       try {
-        var dateTimeString = StartWin8.Properties.Settings.Default["LastDateTimeCheckUpdate"];
-        _LastDateTimeCheckUpdate = (DateTime)(dateTimeString);
+        var setting = StartWin8.Properties.Settings.Default["LastDateTimeCheckUpdate"];
+        _LastDateTimeCheckUpdate = (DateTime)(setting);
       } catch (Exception) { }
       return _LastDateTimeCheckUpdate;
     }
@@ -154,8 +154,8 @@ namespace StartWin8 {
       // A missing or non-bool setting disables automatic checks.
       var _AutoCheckUpdate = false;
       try {
-        var autoCheckUpdateString = StartWin8.Properties.Settings.Default["AutoCheckUpdate"];
-        _AutoCheckUpdate = (bool)(autoCheckUpdateString);
+        var setting = StartWin8.Properties.Settings.Default["AutoCheckUpdate"];
+        _AutoCheckUpdate = (bool)(setting);
       } catch (Exception) {
         _AutoCheckUpdate = false;
       }

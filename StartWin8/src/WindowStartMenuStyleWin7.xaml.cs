@@ -461,8 +461,8 @@ namespace StartWin8
         private void onSearchMoreResult(object sender, RoutedEventArgs e)
         {
             // Opens the Windows search results view for the typed text, escaped for the URI.
-            string slshStr = String.Format("search-ms:displayname=Search%20Results&crumb=System.Generic.String:{0}", Uri.EscapeDataString(_searchInput.Text));
-            Process.Start(slshStr);
+            string searchUrl = String.Format("search-ms:displayname=Search%20Results&crumb=System.Generic.String:{0}", Uri.EscapeDataString(_searchInput.Text));
+            Process.Start(searchUrl);
         }
 
         private void onSearchItemMouseDown(object sender, MouseButtonEventArgs e)

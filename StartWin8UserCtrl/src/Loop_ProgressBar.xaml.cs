@@ -12,7 +12,7 @@ namespace StartWin8UserCtrl
     {
         // Using a DependencyProperty as the backing store for bAnimate.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty bAnimateDependency =
-            DependencyProperty.Register("bAnimate", typeof(bool), typeof(Loop_ProgressBar), new PropertyMetadata(false, new PropertyChangedCallback(onMyStringPropertyChange)));
+            DependencyProperty.Register("bAnimate", typeof(bool), typeof(Loop_ProgressBar), new PropertyMetadata(false, new PropertyChangedCallback(onbAnimateChange)));
 
         Storyboard animateStoryboard = null;
         public Loop_ProgressBar()
@@ -33,11 +33,11 @@ namespace StartWin8UserCtrl
         /// Runs only when the value actually changes, so setting true while it is already true does
         /// not restart the animation.
         /// </summary>
-        static void onMyStringPropertyChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        static void onbAnimateChange(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            Boolean NewIsPressed = (Boolean)e.NewValue;
-            Loop_ProgressBar trayBtn = d as Loop_ProgressBar;
-            trayBtn.animateCtrl(NewIsPressed);
+            Boolean newAnimate = (Boolean)e.NewValue;
+            Loop_ProgressBar progressBar = d as Loop_ProgressBar;
+            progressBar.animateCtrl(newAnimate);
         }
 
         public void animateCtrl(bool bAnimate)
