@@ -170,7 +170,7 @@ namespace ExternalControl
                             string unpintostartmenu = ZwTranslator.LanguageMode.LanguageDir["UNPINTOSTARTMENU"].ToString();
                             // An empty string is passed in the pin slot, so this menu offers only
                             // delete and unpin.
-                            int menuhit = CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletefromlist, "", unpintostartmenu, (int)parentHwnd,PinMenuCallback);
+                            CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletefromlist, "", unpintostartmenu, (int)parentHwnd,PinMenuCallback);
                         }
                     }
                 }
@@ -212,8 +212,6 @@ namespace ExternalControl
                     if (!tag.IsJumplistOpen) //考虑到按钮单击事件会连续执行两次，根据Jumplist是否打开判断
                     {
                         e.Handled = false;
-                        JmpListRoutedEventArgs JmpListEventArgs = new JmpListRoutedEventArgs();
-                        JmpListEventArgs.StrPath = tag.strPath;
                             if (jpdelegate != null)
                             {
                                 jpdelegate(tag.strPath);
@@ -299,7 +297,7 @@ namespace ExternalControl
                         string pintostartmenu = ZwTranslator.LanguageMode.LanguageDir["PINTOSTARTMENU"].ToString();
                         // An empty string is passed in the unpin slot, so a recent item offers
                         // delete and pin.
-                        int menuhit = CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletefromlist, pintostartmenu, "", (int)parentHwnd,RecentMenuCallback);
+                        CLIDelegate.MenuShell.PopMenuByType(tag.strPath, deletefromlist, pintostartmenu, "", (int)parentHwnd,RecentMenuCallback);
 
                     }
                 }

@@ -168,7 +168,7 @@ namespace ExternalControl
                     else
                     {
                         ContextMenu contextMenu = new ContextMenu();
-                        contextMenu.PlacementTarget = (UIElement)panel;
+                        contextMenu.PlacementTarget = panel;
                         contextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Right;
                         ObservableCollection<RecentFileItem> menuitems = RecentFileMode.GetMenu();
                         if (menuitems.Count == 0)

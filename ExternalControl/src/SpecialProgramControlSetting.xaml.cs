@@ -19,7 +19,7 @@ namespace ExternalControl
         {
             this.InitializeComponent();
 
-            LanguageMode mode = LanguageMode.Instance();
+            LanguageMode.Instance();
             this.SettingView.ItemsSource = SpecialProgramsMode.Get(false);
 
             // These handlers are never removed, so each panel stays referenced by the language

@@ -16,7 +16,6 @@ namespace ExternalControl
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            int i = (int)value;
             if ((int)value == 2) {
                 return "Hidden";
 

@@ -140,7 +140,7 @@ namespace StartMenuInfo
             // If the UserAssist key cannot be opened, nothing is written and there is no key to
             // close.
             if (ct == null) return;
-            object RevObj = MyRegistry.GetValue(ct,(string)strTemp);
+            object RevObj = MyRegistry.GetValue(ct,strTemp);
             if (RevObj == null)
             {
                 //要往里面写数据的时候一次性写进去，逐个写入的话会有相关进程引用UEME_CTLSESSION导致失败
@@ -158,7 +158,7 @@ namespace StartMenuInfo
                 // FILETIME goes to offset 60.
                 Buffer.BlockCopy(arData, 0, arVal, 12, 4);               
                 Buffer.BlockCopy(arDateTime,0,arVal,60,8);
-                MyRegistry.SetValue(ct, strTemp,(object)arVal, RegistryValueKind.Binary);
+                MyRegistry.SetValue(ct, strTemp, arVal, RegistryValueKind.Binary);
             }
             else
             {
@@ -178,7 +178,7 @@ namespace StartMenuInfo
                     Buffer.BlockCopy(arData, 0, arVal, 4, 4);
                     Buffer.BlockCopy(arData, 0, arVal, 12, 4);
                     Buffer.BlockCopy(arDateTime, 0, arVal, 60, 8);
-                    MyRegistry.SetValue(ct, strTemp, (object)arVal, RegistryValueKind.Binary);
+                    MyRegistry.SetValue(ct, strTemp, arVal, RegistryValueKind.Binary);
                 }
             }
             ct.Close();
@@ -216,7 +216,7 @@ namespace StartMenuInfo
                     return false;
                 // Process.Start returns null when no new process is started, which gives false
                 // here, yet usage is still recorded.
-                bool bRet = Process.Start(@strPath) == null ? false : true;
+                bool bRet = Process.Start(strPath) == null ? false : true;
                 WriteRegToRecent(this.strPath);
                 RecentProgramsMode.Get(-1);
                 return bRet;

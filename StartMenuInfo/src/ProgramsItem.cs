@@ -193,8 +193,7 @@ namespace StartMenuInfo
 
         public static BitmapSource GetEmptyIcon()
         {
-            BitmapSource ret = CreateBitmapSourceByLocalSourece(Res.EmptyDirectory); ;
-            return ret;
+            return CreateBitmapSourceByLocalSourece(Res.EmptyDirectory);
         }
 
         //弹出开始菜单子菜单回调
@@ -255,8 +254,7 @@ namespace StartMenuInfo
         public static BitmapSource GetUserIcon()
         {
             string path = CLIDelegate.MenuShell.GetSystemIcon("", 9);
-            BitmapSource s1 = CreateUserIconSource(path);
-            return s1;
+            return CreateUserIconSource(path);
         }
 
         

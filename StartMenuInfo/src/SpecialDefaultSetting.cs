@@ -60,7 +60,6 @@ namespace StartMenuInfo
             {
                 sp.ReadVisibleAttribute();
             }
-            var test = SpecialProgramsMode.spe_mode_setting;
             if (_SetDefaultRefresh != null)
             {
                 _SetDefaultRefresh();

@@ -107,8 +107,7 @@ namespace StartWin8
             System.AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(onUnhandledException);
             System.Windows.Application.Current.DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(onDispatcherUnhandledException);
 
-            bool is32BitOS = false;
-            is32BitOS = !Environment.Is64BitOperatingSystem;
+            bool is32BitOS = !Environment.Is64BitOperatingSystem;
             string osBitness = "Win64";
 
             System.Diagnostics.Trace.WriteLine(String.Format("Running: {0}", osBitness), "OneStart");
@@ -145,8 +144,7 @@ namespace StartWin8
                 uid = (string)soft.GetValue("userid", "");
                 soft.Close();
                 // A missing or malformed id throws here and falls through to creating a new one.
-                Guid guid = Guid.Parse(uid);
-                return guid;
+                return Guid.Parse(uid);
             }
             catch (Exception e)
             {

@@ -253,7 +253,6 @@ namespace StartWin8
             Speed = (long)(sp / distance.TotalSeconds);
             ReceivedBytes = e.BytesReceived;
             _lastUpdate = cur;
-            ReceivedBytes = e.BytesReceived;
             TotalBytes = e.TotalBytesToReceive;
 
         }

@@ -145,7 +145,7 @@ namespace StartWin8 {
         }
         _lastDateTimeCheckUpdate = value;
         NotifyPropertyChanged("LastDateTimeCheckUpdate");
-        StartWin8.Properties.Settings.Default["LastDateTimeCheckUpdate"] = (System.DateTime)value;
+        StartWin8.Properties.Settings.Default["LastDateTimeCheckUpdate"] = value;
         ConfigureWraper.Configure.SettingsChanged = true;
       }
     }
@@ -169,7 +169,7 @@ namespace StartWin8 {
         }
         _autoCheckUpdate = value;
         NotifyPropertyChanged("AutoCheckUpdate");
-        StartWin8.Properties.Settings.Default["AutoCheckUpdate"] = (bool)value;
+        StartWin8.Properties.Settings.Default["AutoCheckUpdate"] = value;
         ConfigureWraper.Configure.SettingsChanged = true;
       }
     }

@@ -15,7 +15,6 @@ namespace StartWin8UserCtrl
         {
             try
             {
-                string t = value.GetType().ToString();
                 Double v = (Double)value;
                 v += 12;
                 string sW = System.Convert.ToString(v);

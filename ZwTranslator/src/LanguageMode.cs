@@ -155,7 +155,7 @@ namespace ZwTranslator
             {
                 strPath = GetLanguagePath("en-us");
             }
-            bool is_here = false; ;
+            bool is_here = false;
             try
             {
                 // The shared dictionary is added to the application's merged dictionaries only

@@ -43,8 +43,7 @@ namespace CLIDelegate
             { 
                 if( ItemName == c.sItemName )
                 {
-                    int d = c.bPinned ==	true	? 0 : 1;
-                    c.bPinned = d == 1 ? true : false;
+                    c.bPinned = !c.bPinned;
                     break;
                 }
             }
